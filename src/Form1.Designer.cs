@@ -104,7 +104,7 @@ namespace IxneTra
             this.txtbox.Name = "txtbox";
             this.txtbox.Size = new System.Drawing.Size(511, 21);
             this.txtbox.TabIndex = 2;
-            this.txtbox.Text = "G:\\_GOOGLE DRIVE\\GOOGLE DRIVE SHARED\\THUMBNAIL\\BAHAN\\thumbnail.json";
+            this.txtbox.Text = global::IxneTra.Properties.Settings.Default.JsonPath;
             this.txtbox.TextChanged += new System.EventHandler(this.txtbox_TextChanged);
             this.txtbox.Enter += new System.EventHandler(this.txtbox_Enter);
             // 

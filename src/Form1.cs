@@ -130,7 +130,8 @@ namespace IxneTra
 
         private void menuQuit_Click(object sender, EventArgs e)
         {
-            Application.Exit();
+            trayIcon.Visible = false;
+            Application.ExitThread();
         }
 
         private void tbl_Click(object sender, EventArgs e)

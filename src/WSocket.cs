@@ -94,7 +94,7 @@ namespace IxneTra
                         using (var image = new MagickImage(_d.data))
                         {
                             image.Resize(120, 0);
-                            image.Format = (MagickFormat)179;
+                            image.Format = MagickFormat.Png;
                             image.ColorSpace = ColorSpace.sRGB;
                             _d.approve();
                             _d.data = Path.GetFileNameWithoutExtension(_d.data);

@@ -12,5 +12,14 @@ namespace IxneTra.Properties {
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("G:\\_GOOGLE DRIVE\\GOOGLE DRIVE SHARED\\THUMBNAIL\\BAHAN\\thumbnail.json")]
+        public string JsonPath {
+            get {
+                return ((string)(this["JsonPath"]));
+            }
+        }
     }
 }

@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using ImageMagick;
+using Xunit;
+
+namespace IxneTra.Tests
+{
+    public partial class AppTests
+    {
+        private static string Message(string type, string data) => $"{{\"type\":\"{type}\",\"data\":\"{data}\"}}";
+
+        [Fact]
+        public void UrlIsApprovedEmptyIsAnErrorAndNonJsonIsIgnored()
+        {
+            var reply = AppFixture.Send(Message("url", "a.psb"));
+            Assert.Equal("a.psb", reply.data);
+            Assert.True(reply.fromserver);
+            Assert.Equal("error", AppFixture.Send("").type);
+            Assert.Null(AppFixture.Send("not json", 1000));
+            Assert.True(AppFixture.Send(Message("url", "b.psb")).fromserver);
+        }
+
+        [Fact]
+        public void CreatethumbAddsA120PixelPng()
+        {
+            var folder = AppFixture.NewFolder();
+            AppFixture.WritePsbs(folder, "x");
+            var reply = AppFixture.Send(Message("createthumb", Path.Combine(folder, "x.psb")));
+            Assert.Equal("x", reply.data);
+            Assert.True(reply.fromserver);
+            var entry = AppFixture.ReadJson(folder).Single();
+            Assert.Equal("x", entry.name);
+            using (var image = new MagickImage(Convert.FromBase64String(entry.image64)))
+            {
+                Assert.Equal(MagickFormat.Png, image.Format);
+                Assert.Equal(120u, image.Width);
+            }
+        }
+
+        [Fact]
+        public void CreatethumbDropsEntriesWhosePsbIsMissing()
+        {
+            var folder = AppFixture.NewFolder();
+            AppFixture.WritePsbs(folder, "kept", "new");
+            AppFixture.WriteJson(folder, "gone", "kept");
+            AppFixture.Send(Message("createthumb", Path.Combine(folder, "new.psb")));
+            Assert.Equal(new[] { "kept", "new" }, AppFixture.ReadJson(folder).Select(t => t.name));
+        }
+
+        [Fact]
+        public void DeletethumbRemovesTheEntryAndItsPsb()
+        {
+            var folder = AppFixture.NewFolder();
+            AppFixture.WritePsbs(folder, "a", "b");
+            AppFixture.WriteJson(folder, "a", "b");
+            Assert.True(AppFixture.Send(Message("deletethumb", Path.Combine(folder, "b.psb"))).fromserver);
+            Assert.Equal(new[] { "a" }, AppFixture.ReadJson(folder).Select(t => t.name));
+            Assert.False(File.Exists(Path.Combine(folder, "b.psb")));
+            Assert.True(File.Exists(Path.Combine(folder, "a.psb")));
+        }
+
+        [Fact]
+        public void FilepathCopiesTheImageToTheClipboard()
+        {
+            var file = Path.Combine(AppFixture.NewFolder(), "copy.png");
+            using (var image = new MagickImage(MagickColors.Green, 50, 40))
+                image.Write(file, MagickFormat.Png);
+            Assert.True(AppFixture.Send(Message("filepath", file)).fromserver);
+            Assert.True(app.Ui(() => Clipboard.ContainsImage()));
+        }
+    }
+}
