@@ -78,7 +78,7 @@ namespace IxneTra
 
                         Thread t = new Thread(() => {
                             Clipboard.SetImage(img);
-                            this.ticon.ShowBalloonTip(1000, "Serving", "Image Copied to clipboad", ToolTipIcon.Info);
+                            Application.OpenForms[0].BeginInvoke((Action)(() => this.ticon.ShowBalloonTip(1000, "Serving", "Image Copied to clipboad", ToolTipIcon.Info)));
                             _d.approve();
                             Sessions.Broadcast(JsonConvert.SerializeObject(_d));
                         });

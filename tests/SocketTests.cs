@@ -69,6 +69,9 @@ namespace IxneTra.Tests
                 image.Write(file, MagickFormat.Png);
             Assert.True(AppFixture.Send(Message("filepath", file)).fromserver);
             Assert.True(app.Ui(() => Clipboard.ContainsImage()));
+            // The balloon belongs to the form's thread, whose loop paints it and closes it.
+            Assert.True(app.Ui(() => Application.OpenForms.Cast<Form>()
+                .Any(f => f.Text == "Image Copied to clipboad" && f.Visible && !f.InvokeRequired)));
         }
     }
 }
