@@ -33,7 +33,7 @@ namespace IxneTra
             var imgbyte = Convert.FromBase64String(img);
             using (var ms = new MemoryStream(imgbyte, 0, imgbyte.Length))
             {
-                holder.Image = Image.FromStream(ms, true);
+                holder.Image = new Bitmap(Image.FromStream(ms, true));
             }
 
             TextBox textbox = new TextBox();
@@ -60,6 +60,12 @@ namespace IxneTra
                     var oldpath = Path.Combine(directory, $"{data.name}.psb");
                     var path = Path.Combine(directory, $"{tb.Text}.psb");
 
+                    if (File.Exists(path))
+                    {
+                        tb.Text = (string)tb.Tag;
+                        return;
+                    }
+
                     if (File.Exists(oldpath))
                     {
                         File.Move(oldpath, path);
@@ -79,7 +85,7 @@ namespace IxneTra
         {
             _jsonpath = path;
 
-            var rawjson = File.ReadAllText(path);
+            var rawjson = File.Exists(path) ? File.ReadAllText(path) : "[]";
             this.thumbdata = JsonConvert.DeserializeObject<IList<Thumbnail>>(rawjson);
             
             tablePanel.RowCount = thumbdata.Count;

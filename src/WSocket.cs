@@ -56,16 +56,22 @@ namespace IxneTra
                 }
                 catch (Exception err)
                 {
-                    Console.WriteLine(err.Data);
+                    Console.WriteLine(err.Message);
                 }
 
                 if (_d == null)
                 {
+                    Sessions.Broadcast(JsonConvert.SerializeObject(new Data("error", null)));
                     return;
                 }
 
-                var directory = Path.GetDirectoryName(_d.data);
+                var directory = Path.GetDirectoryName(Path.GetFullPath(Properties.Settings.Default.JsonPath));
                 json = Path.Combine(directory, "thumbnail.json");
+                if ((_d.type == "createthumb" || _d.type == "deletethumb") && Path.GetDirectoryName(Path.GetFullPath(_d.data)) != directory)
+                {
+                    Sessions.Broadcast(JsonConvert.SerializeObject(new Data("error", null))); //only the .psb files beside JsonPath
+                    return;
+                }
                 switch (_d.type)
                 {
                     case "filepath":
@@ -73,7 +79,7 @@ namespace IxneTra
                         Image img;
                         using (var ms = new MemoryStream(File.ReadAllBytes(_d.data)))
                         {
-                            img = Image.FromStream(ms);
+                            img = new Bitmap(Image.FromStream(ms));
                         }
 
                         Thread t = new Thread(() => {
@@ -139,7 +145,9 @@ namespace IxneTra
 
             if (!remove)
             {
-                alldata.Add(new Thumbnail(name, base64));
+                var old = alldata.FindIndex(tb => tb.name == name);
+                if (old < 0) alldata.Add(new Thumbnail(name, base64));
+                else alldata[old] = new Thumbnail(name, base64);
             }
             else
             {

@@ -30,6 +30,15 @@ namespace IxneTra.Tests
                 .Select(i => ((TextBox)Table.GetControlFromPosition(1, i)).Text).ToArray()));
             Assert.All(Enumerable.Range(0, entries.Length),
                 i => Assert.NotNull(app.Ui(() => ((PictureBox)Table.GetControlFromPosition(0, i)).Image)));
+            // With no thumbnail.json the list starts empty; then the fixture's list is loaded again.
+            var shown = app.Form._jsonpath;
+            app.Ui(() =>
+            {
+                app.Form.loadJSONData(Path.Combine(AppFixture.NewFolder(), "thumbnail.json"));
+                Assert.Equal(0, Table.RowCount);
+                Table.Controls.Clear();
+                app.Form.loadJSONData(shown);
+            });
         }
 
         [Fact]
