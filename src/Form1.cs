@@ -32,8 +32,9 @@ namespace IxneTra
 
             var imgbyte = Convert.FromBase64String(img);
             using (var ms = new MemoryStream(imgbyte, 0, imgbyte.Length))
+            using (var source = Image.FromStream(ms, true))
             {
-                holder.Image = new Bitmap(Image.FromStream(ms, true));
+                holder.Image = new Bitmap(source);
             }
 
             TextBox textbox = new TextBox();

@@ -78,8 +78,9 @@ namespace IxneTra
                         Console.WriteLine(File.Exists(_d.data));
                         Image img;
                         using (var ms = new MemoryStream(File.ReadAllBytes(_d.data)))
+                        using (var source = Image.FromStream(ms))
                         {
-                            img = new Bitmap(Image.FromStream(ms));
+                            img = new Bitmap(source);
                         }
 
                         Thread t = new Thread(() => {
