@@ -41,13 +41,13 @@ namespace IxneTra
             textbox.Text = name;
             textbox.Tag = name;
             textbox.Dock = DockStyle.Fill;
-            textbox.LostFocus += this.tb_textChanged;
+            textbox.LostFocus += this.tb_LostFocus;
 
             tablePanel.Controls.Add(holder, 0, index);
             tablePanel.Controls.Add(textbox, 1, index);
         }
 
-        private void tb_textChanged(Object sender, EventArgs e)
+        private void tb_LostFocus(Object sender, EventArgs e)
         {
             var tb = (TextBox)sender;
             if (!tb.Text.Equals((string)tb.Tag))
