@@ -47,19 +47,19 @@ namespace IxneTra
         [STAThread]
         protected override void OnMessage(MessageEventArgs e)
         {
-            Data _d = null;
+            Data message = null;
             if (!e.Data.IsNullOrEmpty())
             {
                 try
                 {
-                    _d = JsonConvert.DeserializeObject<Data>(e.Data);
+                    message = JsonConvert.DeserializeObject<Data>(e.Data);
                 }
                 catch (Exception err)
                 {
                     Console.WriteLine(err.Message);
                 }
 
-                if (_d == null)
+                if (message == null)
                 {
                     Sessions.Broadcast(JsonConvert.SerializeObject(new Data("error", null)));
                     return;
@@ -67,17 +67,17 @@ namespace IxneTra
 
                 var directory = Path.GetDirectoryName(Path.GetFullPath(Properties.Settings.Default.JsonPath));
                 json = Path.Combine(directory, "thumbnail.json");
-                if ((_d.type == "createthumb" || _d.type == "deletethumb") && Path.GetDirectoryName(Path.GetFullPath(_d.data)) != directory)
+                if ((message.type == "createthumb" || message.type == "deletethumb") && Path.GetDirectoryName(Path.GetFullPath(message.data)) != directory)
                 {
                     Sessions.Broadcast(JsonConvert.SerializeObject(new Data("error", null))); //only the .psb files beside JsonPath
                     return;
                 }
-                switch (_d.type)
+                switch (message.type)
                 {
                     case "filepath":
-                        Console.WriteLine(File.Exists(_d.data));
+                        Console.WriteLine(File.Exists(message.data));
                         Image img;
-                        using (var ms = new MemoryStream(File.ReadAllBytes(_d.data)))
+                        using (var ms = new MemoryStream(File.ReadAllBytes(message.data)))
                         using (var source = Image.FromStream(ms))
                         {
                             img = new Bitmap(source);
@@ -86,34 +86,34 @@ namespace IxneTra
                         Thread t = new Thread(() => {
                             Clipboard.SetImage(img);
                             Application.OpenForms[0].BeginInvoke((Action)(() => this.ticon.ShowBalloonTip(1000, "Serving", "Image Copied to clipboad", ToolTipIcon.Info)));
-                            _d.approve();
-                            Sessions.Broadcast(JsonConvert.SerializeObject(_d));
+                            message.approve();
+                            Sessions.Broadcast(JsonConvert.SerializeObject(message));
                         });
                         t.SetApartmentState(ApartmentState.STA);
                         t.Start();
                         t.Join();
                         break;
                     case "url":
-                        _d.approve();
-                        Sessions.Broadcast(JsonConvert.SerializeObject(_d));
+                        message.approve();
+                        Sessions.Broadcast(JsonConvert.SerializeObject(message));
                         break;
                     case "createthumb":
-                        using (var image = new MagickImage(_d.data))
+                        using (var image = new MagickImage(message.data))
                         {
                             image.Resize(120, 0);
                             image.Format = MagickFormat.Png;
                             image.ColorSpace = ColorSpace.sRGB;
-                            _d.approve();
-                            _d.data = Path.GetFileNameWithoutExtension(_d.data);
-                            updateThumbnail(json, _d.data, image.ToBase64());
-                            Sessions.Broadcast(JsonConvert.SerializeObject(_d));
+                            message.approve();
+                            message.data = Path.GetFileNameWithoutExtension(message.data);
+                            updateThumbnail(json, message.data, image.ToBase64());
+                            Sessions.Broadcast(JsonConvert.SerializeObject(message));
                         }
                         break;
                     case "deletethumb":
-                        _d.approve();
-                        _d.data = Path.GetFileNameWithoutExtension(_d.data);
-                        updateThumbnail(json, _d.data, null, true);
-                        Sessions.Broadcast(JsonConvert.SerializeObject(_d));
+                        message.approve();
+                        message.data = Path.GetFileNameWithoutExtension(message.data);
+                        updateThumbnail(json, message.data, null, true);
+                        Sessions.Broadcast(JsonConvert.SerializeObject(message));
                         break;
 
                     case "fromserver":
