@@ -32,7 +32,7 @@ namespace IxneTra
     public class WSocket : WebSocketBehavior
     {
         private NotifyIcon ticon;
-        private string json;
+        private string jsonpath;
         private List<Thumbnail> alldata;
         public WSocket() : this(null) { }
         public WSocket(NotifyIcon trayIcon)
@@ -66,7 +66,7 @@ namespace IxneTra
                 }
 
                 var directory = Path.GetDirectoryName(Path.GetFullPath(Properties.Settings.Default.JsonPath));
-                json = Path.Combine(directory, "thumbnail.json");
+                jsonpath = Path.Combine(directory, "thumbnail.json");
                 if ((message.type == "createthumb" || message.type == "deletethumb") && Path.GetDirectoryName(Path.GetFullPath(message.data)) != directory)
                 {
                     Sessions.Broadcast(JsonConvert.SerializeObject(new Data("error", null))); //only the .psb files beside JsonPath
@@ -105,14 +105,14 @@ namespace IxneTra
                             image.ColorSpace = ColorSpace.sRGB;
                             message.approve();
                             message.data = Path.GetFileNameWithoutExtension(message.data);
-                            updateThumbnail(json, message.data, image.ToBase64());
+                            updateThumbnail(jsonpath, message.data, image.ToBase64());
                             Sessions.Broadcast(JsonConvert.SerializeObject(message));
                         }
                         break;
                     case "deletethumb":
                         message.approve();
                         message.data = Path.GetFileNameWithoutExtension(message.data);
-                        updateThumbnail(json, message.data, null, true);
+                        updateThumbnail(jsonpath, message.data, null, true);
                         Sessions.Broadcast(JsonConvert.SerializeObject(message));
                         break;
 
