@@ -9,7 +9,6 @@ using WebSocketSharp.Server;
 using Newtonsoft.Json;
 using ImageMagick;
 using System.Windows.Forms;
-using Newtonsoft.Json.Linq;
 namespace IxneTra
 {
     public class Data
@@ -132,9 +131,7 @@ namespace IxneTra
             if (File.Exists(path))
             {
                 var jsonfile = File.ReadAllText(path);
-                JArray obj = JArray.Parse(jsonfile);
-
-                alldata = JsonConvert.DeserializeObject<List<Thumbnail>>(obj.ToString());
+                alldata = JsonConvert.DeserializeObject<List<Thumbnail>>(jsonfile);
 
                 alldata.RemoveAll(tb => !File.Exists(Path.Combine(Path.GetDirectoryName(path), $"{tb.name}.psb"))); //delete things in json which referencing file not existing
 
