@@ -58,17 +58,11 @@ namespace IxneTra
                     Console.WriteLine(err.Message);
                 }
 
-                if (message == null)
-                {
-                    Sessions.Broadcast(JsonConvert.SerializeObject(new Data("error", null)));
-                    return;
-                }
-
                 var directory = Path.GetDirectoryName(Path.GetFullPath(Properties.Settings.Default.JsonPath));
                 jsonpath = Path.Combine(directory, "thumbnail.json");
-                if ((message.type == "createthumb" || message.type == "deletethumb") && Path.GetDirectoryName(Path.GetFullPath(message.data)) != directory)
+                if (message == null || ((message.type == "createthumb" || message.type == "deletethumb") && Path.GetDirectoryName(Path.GetFullPath(message.data)) != directory))
                 {
-                    Sessions.Broadcast(JsonConvert.SerializeObject(new Data("error", null))); //only the .psb files beside JsonPath
+                    Sessions.Broadcast(JsonConvert.SerializeObject(new Data("error", null))); //not JSON, or a .psb not beside JsonPath
                     return;
                 }
                 switch (message.type)
